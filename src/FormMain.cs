@@ -469,6 +469,11 @@ namespace Ralviro.Crm.Tools
                         }
                     }
                 }
+                else
+                {
+                    UserSettings.LookupUsers = true;
+                    this.lookupUsersToolStripMenuItem.Checked = true;
+                }
             }
             else
             {
