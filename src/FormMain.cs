@@ -29,6 +29,8 @@ namespace Ralviro.Crm.Tools
 
         private int _logRefreshTimerLockCount;
 
+        private Font _errorFont;
+
         #region Constructor
 
         public FormMain()
@@ -136,7 +138,7 @@ namespace Ralviro.Crm.Tools
                 if (logEntry.LogLevel == CrmLogLevel.Error)
                 {
                     item.ForeColor = Color.Red;
-                    item.Font = new Font(this.Font, FontStyle.Bold);
+                    item.Font = _errorFont ?? (_errorFont = new Font(this.Font, FontStyle.Bold));
                 }
                 else if (logEntry.LogLevel == CrmLogLevel.Warning)
                 {
@@ -342,9 +344,18 @@ namespace Ralviro.Crm.Tools
         private void logRefreshTimer_Tick(object sender, EventArgs e)
         {
             // The timer is stopped while a refresh runs so that a slow file read cannot let
-            // another tick start before this one has finished.
+            // another tick start before this one has finished; a file that can't be read is
+            // reported and ContinueAutoRefresh still runs, so the next tick comes.
             SuspendAutoRefresh();
-            RefreshCurrentLog();
+            try
+            {
+                RefreshCurrentLog();
+            }
+            catch (Exception ex)
+            {
+                ExceptionBox.Show(this, ex);
+            }
+
             ContinueAutoRefresh();
         }
 
@@ -504,7 +515,14 @@ namespace Ralviro.Crm.Tools
 
         private void refreshToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            RefreshCurrentLog();
+            try
+            {
+                RefreshCurrentLog();
+            }
+            catch (Exception ex)
+            {
+                ExceptionBox.Show(this, ex);
+            }
         }
 
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)

@@ -139,6 +139,15 @@ namespace Ralviro.Crm.Tools.Tests
 
                 Assert.Equal(new[] { "11", "123", "3996" }, this.Column(2));
             }
+
+            // a file gone since shows an error box, and auto refresh goes on ticking
+            Ui.Click(_form, "autoRefreshToolStripMenuItem");
+            File.Delete(_logFile);
+            System.Windows.Forms.Timer timer = Ui.Get<System.Windows.Forms.Timer>(_form, "logRefreshTimer");
+            Ui.Run(() => typeof(System.Windows.Forms.Timer).GetMethod("OnTick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(timer, new object[] { EventArgs.Empty }), Ui.CloseErrorBox);
+            Ui.Click(_form, "refreshToolStripMenuItem", Ui.CloseErrorBox);
+
+            Assert.True(timer.Enabled);
         }
 
         [Fact]
