@@ -216,12 +216,20 @@ namespace Ralviro.Crm.Tools
                 // The count taken before Update marks where the new entries begin; passing it to
                 // Filter returns only entries appended since, so they can be added without
                 // clearing the list. With 120 entries before and 135 after, only the 15 new ones
-                // are filtered and appended.
-                int count = _log.Count;
-                _log.Update();
-                // ask for new filtered entries only
-                CrmLogEntry[] logEntries = _log.Filter(_logLevelFilter, UserSettings.FilterByUser, count);
-                AddToLogView(logEntries);
+                // are filtered and appended. A file that can't be read is reported, so auto
+                // refresh goes on with the next tick.
+                try
+                {
+                    int count = _log.Count;
+                    _log.Update();
+                    // ask for new filtered entries only
+                    CrmLogEntry[] logEntries = _log.Filter(_logLevelFilter, UserSettings.FilterByUser, count);
+                    AddToLogView(logEntries);
+                }
+                catch (Exception ex)
+                {
+                    ExceptionBox.Show(this, ex);
+                }
             }
         }
 
@@ -344,18 +352,9 @@ namespace Ralviro.Crm.Tools
         private void logRefreshTimer_Tick(object sender, EventArgs e)
         {
             // The timer is stopped while a refresh runs so that a slow file read cannot let
-            // another tick start before this one has finished; a file that can't be read is
-            // reported and ContinueAutoRefresh still runs, so the next tick comes.
+            // another tick start before this one has finished.
             SuspendAutoRefresh();
-            try
-            {
-                RefreshCurrentLog();
-            }
-            catch (Exception ex)
-            {
-                ExceptionBox.Show(this, ex);
-            }
-
+            RefreshCurrentLog();
             ContinueAutoRefresh();
         }
 
@@ -515,14 +514,7 @@ namespace Ralviro.Crm.Tools
 
         private void refreshToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            try
-            {
-                RefreshCurrentLog();
-            }
-            catch (Exception ex)
-            {
-                ExceptionBox.Show(this, ex);
-            }
+            RefreshCurrentLog();
         }
 
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)
